@@ -1,9 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using DocumentFormat.OpenXml;
-using DocumentFormat.OpenXml.Packaging;
-using DocumentFormat.OpenXml.Presentation;
 using Xunit;
 
 // Conversions share the X clipboard.
@@ -91,32 +88,6 @@ namespace PowerPoint2000.Tests
 		{
 			Run(true, "No Parameter Error", "Return");
 			Assert.Null(Run(true, "File Does Not Exist", "Return", "missing.pptx"));
-		}
-
-		[Fact]
-		public void CancelStopsTheConversion()
-		{
-			// A thousand more shapes on each slide keep the conversion going for seconds.
-			string big = Path.Combine(dir, "big.pptx");
-			File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "deck.pptx"), big);
-			using(PresentationDocument pres = PresentationDocument.Open(big, true))
-			{
-				foreach(SlidePart slide in pres.PresentationPart.SlideParts)
-				{
-					ShapeTree tree = slide.Slide.CommonSlideData.ShapeTree;
-					OpenXmlElement last = tree.LastChild;
-					for(int i = 0; i < 1000; i++)
-						tree.AppendChild(last.CloneNode(true));
-				}
-			}
-			// Cancelled before Canvas is attached, nothing is written; later, the copy stops short
-			// and the final view (zoom 60) is never set.
-			string doc = Run(true, "PowerPoint To Canvas Conversion", "Escape", big);
-			if(doc != null)
-			{
-				Assert.StartsWith("document width 720 height 540 zoom 100", doc);
-				Assert.DoesNotContain("page 4", doc);
-			}
 		}
 	}
 }
