@@ -20,7 +20,7 @@ namespace Canvas
 		public void Paste()
 		{
 			Document doc = Documents.Item(Documents.Count);
-			DrawObject drw = new DrawObject(doc, doc.ActivePage.ActiveLayer.Shown, System.Windows.Forms.Clipboard.GetText());
+			DrawObject drw = new DrawObject(doc, doc.ActivePage.ActiveLayer, System.Windows.Forms.Clipboard.GetText());
 			doc.Selection.List.Clear();
 			drw.Selected = true;
 		}
@@ -188,7 +188,7 @@ namespace Canvas
 
 		public CVRectangle CreateRectangle(double left, double top, double right, double bottom)
 		{
-			DrawObject drw = new DrawObject(page.Doc, Shown, "Rectangle");
+			DrawObject drw = new DrawObject(page.Doc, this, "Rectangle");
 			drw.GeometricBounds2 = new CVRect(top, bottom, left, right);
 			return new CVRectangle(drw);
 		}
