@@ -23,7 +23,8 @@ namespace PowerPoint2000
 		private System.Threading.Thread thread1;
 		private static string file;
 		object obj;
-		private bool terminate;
+		private volatile bool terminate;
+		private volatile bool done;
 		private double progVal;
 		private double max;
 		private double percentAsDob;
@@ -126,6 +127,7 @@ namespace PowerPoint2000
 			this.Name = "Form1";
 			this.Text = "PowerPoint To Canvas Conversion";
 			this.Load += new System.EventHandler(this.Form1_Load);
+			this.Closing += new System.ComponentModel.CancelEventHandler(this.Form1_Closing);
 			this.ResumeLayout(false);
 
 		}
@@ -153,7 +155,8 @@ namespace PowerPoint2000
 
 		private void button1_Click(object sender, System.EventArgs e)
 		{
-			// Setting terminate makes the loops on the worker thread stop at their next check.
+			// Setting terminate makes the loops on the worker thread stop at their next check; Form1_Closing
+			// then keeps the form open until the worker closes it.
 			terminate = true;
 			Close();
 		}
@@ -172,6 +175,46 @@ namespace PowerPoint2000
 			}
 		}
 
+		private void Form1_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+		{
+			// Until the worker thread is done with the controls and COM objects, closing only stops it.
+			terminate = true;
+			e.Cancel = !done;
+		}
+
+		private delegate void TextHandler(Control control, string text);
+		private delegate void FlagHandler(bool flag);
+		private delegate void NumberHandler(int number);
+
+		// The worker thread reaches the controls only through these, which run on the form's thread.
+		private void setText(Control control, string text)
+		{
+			if(InvokeRequired)
+				Invoke(new TextHandler(setText), new object[] {control, text});
+			else
+				control.Text = text;
+		}
+
+		private void setTopMost(bool flag)
+		{
+			if(InvokeRequired)
+				Invoke(new FlagHandler(setTopMost), new object[] {flag});
+			else
+				this.TopMost = flag;
+		}
+
+		private void setRange(int maximum)
+		{
+			if(InvokeRequired)
+				Invoke(new NumberHandler(setRange), new object[] {maximum});
+			else
+			{
+				progressBar1.Minimum = 1;
+				progressBar1.Maximum = maximum;
+				progressBar1.Step = 1;
+			}
+		}
+
 		private void beginProgram()
 		{
 			int Total=0;
@@ -180,9 +223,9 @@ namespace PowerPoint2000
 			object ppObj=null;
 			cvSl=0;
 			cvMastLy=1;
-			this.Visible = true;
-			this.TopMost = true;
-			statusBar1.Text = "Progress... waiting for PowerPoint to open";
+			Invoke(new MethodInvoker(Show));
+			setTopMost(true);
+			setText(statusBar1, "Progress... waiting for PowerPoint to open");
 
 			if(!terminate)
 			{
@@ -202,30 +245,36 @@ namespace PowerPoint2000
 
 			if (!terminate)
 			{
-				// This opens the file read-write, as an untitled copy and without a window.
-				ppDoc = ppApp.Presentations.Open(file, Office.MsoTriState.msoFalse, 
-					Office.MsoTriState.msoTrue, Office.MsoTriState.msoFalse);
-				ppApp.WindowState = PpWindowState.ppWindowMinimized;
+				try
+				{
+					// This opens the file read-write, as an untitled copy and without a window. A file
+					// PowerPoint can't open ends the run, and PowerPoint is quit below.
+					ppDoc = ppApp.Presentations.Open(file, Office.MsoTriState.msoFalse, 
+						Office.MsoTriState.msoTrue, Office.MsoTriState.msoFalse);
+					ppApp.WindowState = PpWindowState.ppWindowMinimized;
+				}
+				catch(COMException)
+				{
+					terminate = true;
+				}
 			}
 
 			if (!terminate)
 			{	
-				statusBar1.Text="Processing Data: 0% done";
+				setText(statusBar1, "Processing Data: 0% done");
 				// Starting at 1 and adding every slide's shape count gives one step per pasted
 				// slide shape. Two slides with 3 and 4 shapes give Total 8, Maximum 11, and the
 				// first step shows 2/11, which is 18%.
 				Total=1;
 				for(page=1;page<=ppDoc.Slides.Count;page++)
 				Total+=ppDoc.Slides.Item(page).Shapes.Count;
-				progressBar1.Minimum = 1;
-				progressBar1.Maximum = Total+3;
-				progressBar1.Step = 1;
+				setRange(Total+3);
 
 				progVal = progressBar1.Value;
 				max = progressBar1.Maximum;
 				percentAsDob = (progVal/max)*100;
 				percent = int.Parse(Math.Round(percentAsDob).ToString());
-				statusBar1.Text="Processing Data: " + percent.ToString() + "% done";
+				setText(statusBar1, "Processing Data: " + percent.ToString() + "% done");
 				
 					try
 					{
@@ -235,7 +284,7 @@ namespace PowerPoint2000
 						cvApp = obj as Canvas.Application;
 					}
 					catch (COMException){
-						this.TopMost = false;
+						setTopMost(false);
 						MessageBox.Show("Canvas must be running before you start this program.\nLaunch Canvas, and then retry.",  "Canvas not running", MessageBoxButtons.OK, MessageBoxIcon.Error );
 						terminate = true;
 						}
@@ -243,12 +292,12 @@ namespace PowerPoint2000
 
 			if (!terminate)
 			{
-				progressBar1.PerformStep();
+				Invoke(new MethodInvoker(progressBar1.PerformStep));
 				progVal = progressBar1.Value;
 				max = progressBar1.Maximum;
 				percentAsDob = (progVal/max)*100;
 				percent = int.Parse(Math.Round(percentAsDob).ToString());
-				statusBar1.Text="Processing Data: " + percent.ToString() + "% done";
+				setText(statusBar1, "Processing Data: " + percent.ToString() + "% done");
 
 				cvDoc = cvApp.Documents.Add(CVSDocumentType.cvsSlideDocument);
 				cvApp.Visible = true;
@@ -259,12 +308,12 @@ namespace PowerPoint2000
 				cvDoc.Width = double.Parse(width.ToString());
 				cvDoc.Refresh();
 				
-				progressBar1.PerformStep();
+				Invoke(new MethodInvoker(progressBar1.PerformStep));
 				progVal = progressBar1.Value;
 				max = progressBar1.Maximum;
 				percentAsDob = (progVal/max)*100;
 				percent = int.Parse(Math.Round(percentAsDob).ToString());
-				statusBar1.Text="Processing Data: " + percent.ToString() + "% done";
+				setText(statusBar1, "Processing Data: " + percent.ToString() + "% done");
 
 				shapeCount = ppDoc.Slides.Count;
 				cvSl = 1;
@@ -293,10 +342,10 @@ namespace PowerPoint2000
 				}
 				catch(Exception)
 				{
-					this.TopMost = false;
+					setTopMost(false);
 					MessageBox.Show("A fatal error has occurred.", "Error", MessageBoxButtons.OK, 
 						MessageBoxIcon.Error, MessageBoxDefaultButton.Button1);
-					this.TopMost = true;
+					setTopMost(true);
 					terminate = true;
 				}
 			}
@@ -312,12 +361,13 @@ namespace PowerPoint2000
 			// PowerPoint quits only when this program's presentation is the only one open.
 			if (ppApp != null && ppApp.Presentations.Count < 2)	
 			{
-				statusBar1.Text = "Progress... waiting for PowerPoint to close";
+				setText(statusBar1, "Progress... waiting for PowerPoint to close");
 				ppApp.Quit();
 			}
-			button1.Text = "Done";
-			this.statusBar1.Text = "Progress... completed";
-			Close();
+			setText(button1, "Done");
+			setText(this.statusBar1, "Progress... completed");
+			done = true;
+			Invoke(new MethodInvoker(Close));
 
 		}
 		
@@ -366,9 +416,13 @@ namespace PowerPoint2000
 		public void shareTheLayer(int cvMastIndex)
 		{
 			int cv1_Mx = cvDoc.Pages.Count;
+			// Page 2 starts out showing the first master's layer. A later master goes onto it here, at its
+			// page 1 index like on every other page, and is hidden there by the loop.
+			if(cv1_Mx > 2)
+				cvDoc.Pages.Item(2).Layers.Insert(cvDoc.Pages.Item(1).Layers.Item(cvMastIndex), cvMastIndex);
 			for(int i = 3; i<=cv1_Mx; i++)
 			{
-				cvDoc.Pages.Item(i).Layers.Insert(cvDoc.Pages.Item(1).Layers.Item(cvMastIndex), 1);
+				cvDoc.Pages.Item(i).Layers.Insert(cvDoc.Pages.Item(1).Layers.Item(cvMastIndex), cvMastIndex);
 				cvDoc.Pages.Item(i-1).Layers.Item(cvMastIndex).Visible = false;
 			}
 		}
@@ -412,12 +466,12 @@ namespace PowerPoint2000
 			}
 			for(int ppSh=1; ppSh <= Total & !terminate; ppSh++)
 			{									
-				progressBar1.PerformStep();
+				Invoke(new MethodInvoker(progressBar1.PerformStep));
 				progVal = progressBar1.Value;
 				max = progressBar1.Maximum;
 				percentAsDob = (progVal/max)*100;
 				percent = int.Parse(Math.Round(percentAsDob).ToString());
-				statusBar1.Text="Processing Data: " + percent.ToString() + "% done";
+				setText(statusBar1, "Processing Data: " + percent.ToString() + "% done");
 
 				copyShape(ppSl, ppSh, false, cvSl);
 			}

@@ -20,7 +20,7 @@ namespace Canvas
 		public void Paste()
 		{
 			Document doc = Documents.Item(Documents.Count);
-			DrawObject drw = new DrawObject(doc, doc.ActivePage.ActiveLayer, System.Windows.Forms.Clipboard.GetText());
+			DrawObject drw = new DrawObject(doc, doc.ActivePage.ActiveLayer, Clipboard.Text);
 			doc.Selection.List.Clear();
 			drw.Selected = true;
 		}

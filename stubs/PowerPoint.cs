@@ -55,10 +55,19 @@ namespace PowerPoint
 			get { return Documents.Count; }
 		}
 
-		// The file is only read, whatever is asked: the stand-in writes nothing.
+		// The file is only read, whatever is asked: the stand-in writes nothing. Like PowerPoint over COM,
+		// it reports a file it can't open as a COMException.
 		public Presentation Open(string FileName, Office.MsoTriState ReadOnly, Office.MsoTriState Untitled, Office.MsoTriState WithWindow)
 		{
-			PresentationDocument doc = PresentationDocument.Open(FileName, false);
+			PresentationDocument doc;
+			try
+			{
+				doc = PresentationDocument.Open(FileName, false);
+			}
+			catch(System.Exception e)
+			{
+				throw new System.Runtime.InteropServices.COMException("PowerPoint can't open " + FileName + ": " + e.Message);
+			}
 			Documents.Add(doc);
 			return new Presentation(doc.PresentationPart);
 		}
@@ -190,7 +199,7 @@ namespace PowerPoint
 
 		public void Copy()
 		{
-			System.Windows.Forms.Clipboard.SetText(name);
+			Clipboard.Text = name;
 		}
 	}
 }
