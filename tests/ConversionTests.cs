@@ -94,7 +94,7 @@ namespace PowerPoint2000.Tests
 		private string LongDeck(int count)
 		{
 			string path = Path.Combine(dir, "long.pptx");
-			File.Copy("deck.pptx", path);
+			File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "deck.pptx"), path);
 			using(PresentationDocument deck = PresentationDocument.Open(path, true))
 			{
 				PresentationPart part = deck.PresentationPart;
