@@ -22,7 +22,7 @@ namespace PowerPoint2000
 		private Canvas.Document cvDoc;
 		private System.Threading.Thread thread1;
 		private static string file;
-		object obj;
+		object cvObj;
 		private volatile bool terminate;
 		private volatile bool done;
 		private double progVal;
@@ -218,7 +218,7 @@ namespace PowerPoint2000
 		private void beginProgram()
 		{
 			int Total=0;
-			int shapeCount=0;
+			int slideCount=0;
 			int page;
 			object ppObj=null;
 			cvSl=0;
@@ -280,8 +280,8 @@ namespace PowerPoint2000
 					{
 						// This attaches only to an already running Canvas. GetActiveObject throws
 						// a COMException when none is registered.
-						obj = Marshal.GetActiveObject("Canvas.Application");
-						cvApp = obj as Canvas.Application;
+						cvObj = Marshal.GetActiveObject("Canvas.Application");
+						cvApp = cvObj as Canvas.Application;
 					}
 					catch (COMException){
 						setTopMost(false);
@@ -315,11 +315,11 @@ namespace PowerPoint2000
 				percent = int.Parse(Math.Round(percentAsDob).ToString());
 				setText(statusBar1, "Processing Data: " + percent.ToString() + "% done");
 
-				shapeCount = ppDoc.Slides.Count;
+				slideCount = ppDoc.Slides.Count;
 				cvSl = 1;
 			}
-			// shapeCount stays 0 if any earlier stage set terminate, so no slide is processed.
-			for(int i = 1; i<=shapeCount && !terminate; i++)
+			// slideCount stays 0 if any earlier stage set terminate, so no slide is processed.
+			for(int i = 1; i<=slideCount && !terminate; i++)
 			{	//every slide after the first gets a new page
 				// Page 1 holds only the shared master layers, so slide i goes on page i + 1.
 				cvSl = cvSl + 1;
@@ -355,8 +355,8 @@ namespace PowerPoint2000
 				SetViewOnExit();
 			}
 
-			if(obj!=null)
-				Marshal.ReleaseComObject(obj);
+			if(cvObj!=null)
+				Marshal.ReleaseComObject(cvObj);
 				
 			// PowerPoint quits only when this program's presentation is the only one open.
 			if (ppApp != null && ppApp.Presentations.Count < 2)	
@@ -405,8 +405,8 @@ namespace PowerPoint2000
 
 		public void shareAllLayers()
 		{
-			int cv1_Mx = cvDoc.Pages.Item(1).Layers.Count;
-			for(int i = 1; i<=cv1_Mx; i++)
+			int layerCount = cvDoc.Pages.Item(1).Layers.Count;
+			for(int i = 1; i<=layerCount; i++)
 			{
 				cvDoc.Pages.Item(cvSl).Layers.Insert(cvDoc.Pages.Item(1).Layers.Item(i), i);
 				cvDoc.Pages.Item(cvSl).Layers.Item(i).Visible = false;
@@ -415,12 +415,12 @@ namespace PowerPoint2000
 
 		public void shareTheLayer(int cvMastIndex)
 		{
-			int cv1_Mx = cvDoc.Pages.Count;
+			int pageCount = cvDoc.Pages.Count;
 			// Page 2 starts out showing the first master's layer. A later master goes onto it here, at its
 			// page 1 index like on every other page, and is hidden there by the loop.
-			if(cv1_Mx > 2)
+			if(pageCount > 2)
 				cvDoc.Pages.Item(2).Layers.Insert(cvDoc.Pages.Item(1).Layers.Item(cvMastIndex), cvMastIndex);
-			for(int i = 3; i<=cv1_Mx; i++)
+			for(int i = 3; i<=pageCount; i++)
 			{
 				cvDoc.Pages.Item(i).Layers.Insert(cvDoc.Pages.Item(1).Layers.Item(cvMastIndex), cvMastIndex);
 				cvDoc.Pages.Item(i-1).Layers.Item(cvMastIndex).Visible = false;
@@ -492,11 +492,11 @@ namespace PowerPoint2000
 				ppShape=ppDoc.Slides.Item(ppSl).Shapes.Item(ppSh);
 				//go to right slide, that has all the correct layers where the layer positions are known
 				cvDoc.Pages.Item(index).Active = true;
-				int layerad = cvDoc.Pages.Item(1).Layers.Count;
+				int layerCount = cvDoc.Pages.Item(1).Layers.Count;
 
 				// Pages made by shareAllLayers hold copies of every page 1 layer at the same
 				// indexes, so layer count + 1 is this page's own layer for the slide shapes.
-				cvDoc.Pages.Item(index).Layers.Item(layerad+1).Active = true;
+				cvDoc.Pages.Item(index).Layers.Item(layerCount+1).Active = true;
 			}
 
 			//copy shape
@@ -521,8 +521,8 @@ namespace PowerPoint2000
 			double bottomD = topD + double.Parse(height.ToString());
 			// The argument order is top, bottom, left, right. Left 10, top 20, width 100 and
 			// height 50 give (20, 70, 10, 110).
-			Canvas.CVRect getRect = cvApp.NewCVRect(topD, bottomD, leftD, rightD);//(top, bottom, left, right)
-			tempDrw.GeometricBounds2 = getRect;
+			Canvas.CVRect bounds = cvApp.NewCVRect(topD, bottomD, leftD, rightD);//(top, bottom, left, right)
+			tempDrw.GeometricBounds2 = bounds;
 			tempDrw.Selected=false;
 		}
 
@@ -534,8 +534,8 @@ namespace PowerPoint2000
 		public int getIndex(string name)
 		{
 			int shareMastLayer = 0;
-			int cv1_Mx = cvDoc.Pages.Item(1).Layers.Count;
-			for(int i = 1; i<=cv1_Mx && !terminate; i++)
+			int layerCount = cvDoc.Pages.Item(1).Layers.Count;
+			for(int i = 1; i<=layerCount && !terminate; i++)
 			{
 				if(cvDoc.Pages.Item(1).Layers.Item(i).Name.Equals(name))
 				{
@@ -562,17 +562,17 @@ namespace PowerPoint2000
 			PowerPoint.ColorFormat clr = ppDoc.Slides.Item(ppSl).Master.Background.Fill.ForeColor;
 
 			int RGBcolor;
-			int Blu, Gree, Red;
+			int Blue, Green, Red;
 			RGBcolor = clr.RGB;
 			// PowerPoint packs RGB with red in the low byte, so 65280 gives Red 0, Green 255, Blue
 			// 0.
 			Red = RGBcolor % 256;
-			Gree = (RGBcolor / 256) % 256;
-			Blu = (RGBcolor / (256 * 256)) % 256;
+			Green = (RGBcolor / 256) % 256;
+			Blue = (RGBcolor / (256 * 256)) % 256;
 			// A pure white master background (16777215) gets no filler rectangle, so the page's
 			// default colour shows.
-			if(Red != 255 || Gree != 255 || Blu != 255)
-			simulateLayerColor(Red, Gree, Blu, cvLayer);
+			if(Red != 255 || Green != 255 || Blue != 255)
+			simulateLayerColor(Red, Green, Blue, cvLayer);
 
 		}
 
