@@ -145,7 +145,7 @@ namespace PowerPoint2000
 				if (File.Exists(file))
 					System.Windows.Forms.Application.Run(new Form1());
 				else
-					MessageBox.Show("Error: Can't open "+file.ToString()+", it does not exist.","File Does Not Exist",
+					MessageBox.Show("Error: Can't open "+file+", it does not exist.","File Does Not Exist",
 						MessageBoxButtons.OKCancel,MessageBoxIcon.Error,MessageBoxDefaultButton.Button1);
 			}
 			else
@@ -165,8 +165,7 @@ namespace PowerPoint2000
 		{
 			try
 			{
-				ThreadStart thrdStrt = new ThreadStart(beginProgram);
-				thread1 = new Thread(thrdStrt);
+				thread1 = new Thread(new ThreadStart(beginProgram));
 				thread1.Start();
 			}
 			catch(ThreadAbortException)
@@ -220,7 +219,6 @@ namespace PowerPoint2000
 			int Total=0;
 			int slideCount=0;
 			int page;
-			object ppObj=null;
 			cvSl=0;
 			cvMastLy=1;
 			Invoke(new MethodInvoker(Show));
@@ -233,8 +231,7 @@ namespace PowerPoint2000
 				{
 					// The "new:" moniker starts a separate PowerPoint instance. If that fails,
 					// every later stage is skipped.
-					ppObj = Marshal.BindToMoniker("new:PowerPoint.Application");
-					ppApp=(PowerPoint.Application) ppObj;
+					ppApp=(PowerPoint.Application) Marshal.BindToMoniker("new:PowerPoint.Application");
 					ppApp.Activate();
 				}
 				catch(COMException)
@@ -273,7 +270,7 @@ namespace PowerPoint2000
 				progVal = progressBar1.Value;
 				max = progressBar1.Maximum;
 				percentAsDob = (progVal/max)*100;
-				percent = int.Parse(Math.Round(percentAsDob).ToString());
+				percent = (int)Math.Round(percentAsDob);
 				setText(statusBar1, "Processing Data: " + percent.ToString() + "% done");
 				
 					try
@@ -296,7 +293,7 @@ namespace PowerPoint2000
 				progVal = progressBar1.Value;
 				max = progressBar1.Maximum;
 				percentAsDob = (progVal/max)*100;
-				percent = int.Parse(Math.Round(percentAsDob).ToString());
+				percent = (int)Math.Round(percentAsDob);
 				setText(statusBar1, "Processing Data: " + percent.ToString() + "% done");
 
 				cvDoc = cvApp.Documents.Add(CVSDocumentType.cvsSlideDocument);
@@ -312,7 +309,7 @@ namespace PowerPoint2000
 				progVal = progressBar1.Value;
 				max = progressBar1.Maximum;
 				percentAsDob = (progVal/max)*100;
-				percent = int.Parse(Math.Round(percentAsDob).ToString());
+				percent = (int)Math.Round(percentAsDob);
 				setText(statusBar1, "Processing Data: " + percent.ToString() + "% done");
 
 				slideCount = ppDoc.Slides.Count;
@@ -470,7 +467,7 @@ namespace PowerPoint2000
 				progVal = progressBar1.Value;
 				max = progressBar1.Maximum;
 				percentAsDob = (progVal/max)*100;
-				percent = int.Parse(Math.Round(percentAsDob).ToString());
+				percent = (int)Math.Round(percentAsDob);
 				setText(statusBar1, "Processing Data: " + percent.ToString() + "% done");
 
 				copyShape(ppSl, ppSh, false, cvSl);
@@ -527,10 +524,6 @@ namespace PowerPoint2000
 		}
 
 
-		/*
-		* MARK: Master Index Mgmt
-		*/
-
 		public int getIndex(string name)
 		{
 			int shareMastLayer = 0;
@@ -578,14 +571,12 @@ namespace PowerPoint2000
 
 		public void simulateLayerColor(int red, int green, int blue, int cvLayer)
 		{
-			int numLyrs = cvDoc.Pages.Item(1).Layers.Count;
 			Canvas.CVRectangle myRect = cvDoc.Pages.Item(1).Layers.Item(cvLayer).CreateRectangle(0, 0, cvDoc.Width, cvDoc.Height);
 			Canvas.ColorInk myClr = cvApp.Colors.NewColorInk();			
 			Canvas.RGBColor myRGB = myClr.RGB;
 			myRGB.Red = red; myRGB.Blue = blue; myRGB.Green = green;
 			myClr.RGB = myRGB;
-			Canvas.Ink ink = myClr.Ink;
-			myRect.FillInk = ink;
+			myRect.FillInk = myClr.Ink;
 			Canvas.DrawObject myDrw = (Canvas.DrawObject) myRect.DrawObject;
 			// Stacking position 1 keeps the background rectangle beneath the master shapes already
 			// pasted onto this layer. Locking it stops it being moved or selected along with them.
